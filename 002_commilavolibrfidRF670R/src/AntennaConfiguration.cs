@@ -42,6 +42,8 @@ namespace com.milavo.lib.rfid.RF670R
             m_antennaName = value_antennaName;
         }
 
+        public AntennaConfiguration() { }
+
         public string value_antennaName { get { return m_antennaName; } set { m_antennaName = value; } }
         public int value_power { get { return m_power; } set { m_power = value; m_hasPower = true; } }
         public float value_cableLoss { get { return m_cableLoss; } set { m_cableLoss = value; m_hasCableLoss = true; } }

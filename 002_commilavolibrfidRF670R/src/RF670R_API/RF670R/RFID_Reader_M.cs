@@ -294,6 +294,7 @@ namespace com.milavo.lib.rfid.RF670R
             this.m_ReportObjectHandlers = new List<ReportObjectInterface>();
             this.m_ReportObjectHandlers.Add(new com.milavo.lib.rfid.RF670R.Report.tagEventReport(this));
             this.m_ReportObjectHandlers.Add(new com.milavo.lib.rfid.RF670R.Report.rssiEventReport(this));
+            this.m_ReportObjectHandlers.Add(new com.milavo.lib.rfid.RF670R.Report.ioEventReport(this));
             this.m_ReportObjectHandlers.Add(new com.milavo.lib.rfid.RF670R.Report.AlarmReport(this));
         }
 

@@ -21,7 +21,7 @@ namespace com.milavo.lib.rfid.RF670R.Command
 				+ "\t<cmd>\r"
 				+ "\t\t<id>" + value_id.ToString() + "</id>\r"
 				+ "\t\t<hostGoodbye>\r";
-			if (m_value_ReaderMode != value_ReaderModeEnum.Undefined)
+			if (m_value_ReaderMode != value_ReaderModeEnum.NotSpecified)
 			{
 				retString += "\t\t<readerMode>" + Enum.GetName(typeof(value_ReaderModeEnum), m_value_ReaderMode) + "</readerMode>\r";
 			}

@@ -183,7 +183,7 @@ namespace com.milavo.lib.rfid.RF670R.Command
                             Debugger.WriteDebugLine(CommandName + ".returnValue.fWVersion=" + m_fWVersion);
                             continue;
                         }
-                        else if (reader.Name == "subVersion")
+                        else if (reader.Name == "subVersions")
                         {
                             bSubVersionDetected = true;
                         }

@@ -10,7 +10,7 @@ namespace com.milavo.lib.rfid.RF670R.Command
     {
         private String m_value_readerType = "SIMATIC_RF670R";
         private String[] m_value_versions = { "V1.0" };
-        private value_ReaderModeEnum m_value_ReaderMode = value_ReaderModeEnum.NONE;
+        private value_ReaderModeEnum m_value_ReaderMode = value_ReaderModeEnum.NotSpecified;
 
         private String m_configType = null;
         private String m_configID = null;
@@ -63,7 +63,7 @@ namespace com.milavo.lib.rfid.RF670R.Command
                             "\t\t\t<readerType>");
             _sb.Append(SecurityElement.Escape(m_value_readerType));
             _sb.Append("</readerType>\r");
-            if (m_value_ReaderMode != value_ReaderModeEnum.NONE)
+            if (m_value_ReaderMode != value_ReaderModeEnum.NotSpecified)
             {
                 _sb.Append("\t\t\t<readerMode>" + Enum.GetName(typeof(value_ReaderModeEnum), m_value_ReaderMode) + "</readerMode>\r");
             }
