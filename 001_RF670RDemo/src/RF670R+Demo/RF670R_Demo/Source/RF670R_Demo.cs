@@ -1,3 +1,5 @@
+using Report = com.milavo.lib.rfid.RF670R.Report;
+using TagEvents = com.milavo.lib.rfid.RF670R.TagObject.EventTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
