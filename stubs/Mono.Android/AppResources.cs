@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using Android.Views;
 
 namespace Android.App
 {
@@ -78,7 +79,7 @@ namespace Android.App
         public static int IdAttribute(Assembly app, XElement element)
         {
             string value = Attribute(app, element, "id");
-            return value == null ? Android.Views.View.NoId : Id(app, "Id", value.Substring(value.IndexOf('/') + 1));
+            return value == null ? View.NoId : Id(app, "Id", value.Substring(value.IndexOf('/') + 1));
         }
     }
 }
