@@ -131,7 +131,7 @@ namespace RF670R_Reader
                     thread.Start(client);
                 }
             }
-            catch (SocketException)
+            catch (Exception)
             {
                 // the listener was stopped
             }

@@ -529,7 +529,7 @@ namespace com.milavo.lib.rfid.RF670R
             }
 
             cmd.InitForSend(this);
-            m_OutstandingCommands.Add(cmd);
+            lock (m_OutstandingCommands) { m_OutstandingCommands.Add(cmd); }
             this.Debugger.WriteDebugSent("Sending " + cmd.CommandName);
             this.Debugger.WriteDebugSent(cmd.ToXmlString());
 
@@ -1032,6 +1032,7 @@ namespace com.milavo.lib.rfid.RF670R
             bool responseWasHandled = false;
 
             // find the frame for the response...remove the frame from the list
+            lock (this.m_OutstandingCommands)
             foreach (CommandObject_Interface command in
                 this.m_OutstandingCommands)
             {
