@@ -20,11 +20,17 @@ namespace RF670R_ConsoleDemoApp
                 reader.PortNumber = int.Parse(args[1]);
             }
             reader.TagEventReportEvent += OnTagEventReport;
+            reader.SocketConnectErrorEvent += OnSocketConnectError;
             reader.Connect(args[0]);
 
             // Enter, or the end of the input, disconnects
             System.Console.ReadLine();
             reader.Disconnect();
+        }
+
+        static void OnSocketConnectError(object sender, EventArgs args)
+        {
+            System.Console.WriteLine("Socket Connect Error");
         }
 
         static void OnTagEventReport(object sender, ReportEventArgs args)
