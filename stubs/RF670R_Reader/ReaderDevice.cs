@@ -32,7 +32,11 @@ namespace RF670R_Reader
             public Dictionary<string, string> m_fields = new Dictionary<string, string>();
             public bool m_locked;
             public bool m_readProtected;
+            public byte[][] m_banks = { new byte[BankSize], new byte[BankSize], new byte[BankSize], new byte[BankSize] };
         }
+
+        // the bytes of each memory bank of a tag: Reserved, EPC, TID and USER_MEMORY
+        const int BankSize = 64;
 
         class Antenna
         {
@@ -357,19 +361,56 @@ namespace RF670R_Reader
                     m_clockSetTo = DateTimeOffset.Parse((string)command.Element("utcTime"), CultureInfo.InvariantCulture);
                     m_clockSetAt = DateTime.UtcNow;
                     return new object[0];
+                case "getTime":
+                    return new object[] { new XElement("utcTime", Now()) };
+                case "setAntennaConfig":
+                    foreach (XElement e in command.Elements("antenna"))
+                    {
+                        string antennaName = (string)e.Element("antennaName");
+                        Antenna a = m_antennas.FirstOrDefault(x => x.m_name == antennaName);
+                        if (a == null)
+                        {
+                            a = new Antenna { m_name = antennaName };
+                            m_antennas.Add(a);
+                        }
+                        a.m_power = (int?)e.Element("power") ?? a.m_power;
+                        a.m_cableLoss = (float?)e.Element("cableLoss") ?? a.m_cableLoss;
+                        a.m_gain = (float?)e.Element("gain") ?? a.m_gain;
+                        a.m_rSSIThreshold = (int?)e.Element("rSSIThreshold") ?? a.m_rSSIThreshold;
+                    }
+                    return new object[0];
                 case "readTagIDs":
                     return Targets(command).Select(t => TagElement(t, null)).ToArray();
                 case "readTagField":
                     List<string> fieldNames = command.Descendants("fieldName").Select(f => f.Value).ToList();
                     return Targets(command).Select(t => TagElement(t, !t.m_readProtected,
                         t.m_readProtected ? null : t.m_fields.Where(f => fieldNames.Contains(f.Key)).Select(f => FieldElement(f)))).ToArray();
-                case "writeTagID":
-                    foreach (Tag t in Targets(command))
+                case "readTagMemory":
+                    return Targets(command).Select(t => TagElement(t, !t.m_readProtected, t.m_readProtected ? null
+                        : command.Elements("tagField").Select(f => new XElement("tagField", f.Element("bank"), f.Element("startAddress"),
+                            f.Element("dataLength"), new XElement("data", Convert.ToHexString(Memory(t, f, (int)f.Element("dataLength")))))))).ToArray();
+                case "writeTagMemory":
+                    return Writable(command).Select(t =>
                     {
-                        if (t.m_locked && (string)command.Element("password") != t.m_password)
+                        foreach (XElement f in command.Elements("tagField"))
                         {
-                            throw new CommandError(6, "TagLocked", "tag " + t.m_tagID + " is locked");
+                            byte[] data = Convert.FromHexString((string)f.Element("data"));
+                            data.CopyTo(Memory(t, f, data.Length));
                         }
+                        return TagElement(t, true);
+                    }).ToArray();
+                case "writeTagField":
+                    return Writable(command).Select(t =>
+                    {
+                        foreach (XElement f in command.Elements("tagField"))
+                        {
+                            t.m_fields[(string)f.Element("fieldName")] = (string)f.Element("data");
+                        }
+                        return TagElement(t, true);
+                    }).ToArray();
+                case "writeTagID":
+                    foreach (Tag t in Writable(command))
+                    {
                         t.m_tagID = (string)command.Element("newID");
                     }
                     return new object[0];
@@ -415,6 +456,36 @@ namespace RF670R_Reader
                 throw new CommandError(3, "TagNotFound", "no tag '" + tagID + "' at source '" + source + "'");
             }
             return tags;
+        }
+
+        /// <summary>
+        /// The targets of a write; a locked tag needs its password
+        /// </summary>
+        List<Tag> Writable(XElement command)
+        {
+            List<Tag> tags = Targets(command);
+            foreach (Tag t in tags)
+            {
+                if (t.m_locked && (string)command.Element("password") != t.m_password)
+                {
+                    throw new CommandError(6, "TagLocked", "tag " + t.m_tagID + " is locked");
+                }
+            }
+            return tags;
+        }
+
+        /// <summary>
+        /// length bytes of the field's bank from its startAddress
+        /// </summary>
+        Span<byte> Memory(Tag t, XElement field, int length)
+        {
+            int bank = (int)field.Element("bank");
+            int start = (int)field.Element("startAddress");
+            if (bank < 0 || bank >= t.m_banks.Length || start < 0 || length < 0 || start + length > BankSize)
+            {
+                throw new CommandError(5, "MemoryOverrun", "bank " + bank + " of tag " + t.m_tagID + " has " + BankSize + " bytes");
+            }
+            return t.m_banks[bank].AsSpan(start, length);
         }
 
         object[] TagAction(XElement command, Action<Tag> action)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using com.milavo.lib.rfid.RF670R;
 using com.milavo.lib.rfid.RF670R.Command;
 using Xunit;
@@ -37,9 +38,17 @@ namespace RF670R.Tests
                 Assert.Equal(-70, antenna.value_rSSIThreshold);
                 Assert.True(antenna.HasPower && antenna.HasCableLoss && antenna.HasGain && antenna.HasRssiThreshold);
 
+                AntennaConfiguration power = new AntennaConfiguration("Antenna02");
+                power.value_power = 250;
+                session.Run(new setAntennaConfig(new List<AntennaConfiguration> { power, new AntennaConfiguration("Antenna03", 200, 2.5f, 4f, -60) }));
+                List<AntennaConfiguration> antennas = session.Run(new getAntennaConfig()).AntennaConfigurations;
+                Assert.Equal(new string[] { "Antenna02:250/1.50/6.25/-70", "Antenna03:200/2.50/4.00/-60" }, antennas.ConvertAll(a =>
+                    a.value_antennaName + ":" + a.value_power + "/" + a.value_cableLossString + "/" + a.value_gainString + "/" + a.value_rSSIThreshold));
+
                 session.Run(new setIPConfig(true));
 
                 session.Run(new setTime("2030-01-02T03:04:05.000+00:00"));
+                Assert.StartsWith("2030-01-02T03:04:0", session.Run(new getTime()).value_utcTime);
                 session.Device.Type("tag E200");
                 TagObject tag = Assert.Single(session.Run(new readTagIDs("Readpoint_1")).Tags);
                 Assert.StartsWith("2030-01-02T03:04:0", tag.utcTime);

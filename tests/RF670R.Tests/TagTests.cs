@@ -31,6 +31,19 @@ namespace RF670R.Tests
                 Assert.Equal("Hello", RFIDConverter.HexStringToString(field.value_data));
                 Assert.Equal(MemoryBankName.USER_MEMORY, field.value_bank);
 
+                writeTagField written = session.Run(new writeTagField("Readpoint_1", "E2001", null,
+                    new List<WriteTagFieldName> { new WriteTagFieldName("name", RFIDConverter.StringToHexString("World", 12)) }));
+                Assert.True(Assert.Single(written.Tags).success);
+                field = Assert.Single(Assert.Single(session.Run(new readTagField("Readpoint_1", "E2001", new List<string> { "name" })).TagsRead).Fields);
+                Assert.Equal("World", RFIDConverter.HexStringToString(field.value_data));
+
+                session.Run(new writeTagMemory("Readpoint_1", "E2001", null,
+                    new List<WriteTagField> { new WriteTagField(MemoryBankName.USER_MEMORY, 4, 3, "0A0B0C") }));
+                readTagMemory memory = session.Run(new readTagMemory("Readpoint_1", "E2001", null,
+                    new List<ReadTagField> { new ReadTagField(MemoryBankName.USER_MEMORY, 3, 5), new ReadTagField(MemoryBankName.TID, 4, 1) }));
+                Assert.Equal(new string[] { "USER_MEMORY 3 5 000A0B0C00", "TID 4 1 00" }, Assert.Single(memory.TagsRead).Fields.ConvertAll(f =>
+                    f.value_bankString + " " + f.value_startAddress + " " + f.value_dataLength + " " + f.value_data));
+
                 session.Run(new writeTagID("Readpoint_1", "E2001", "E2009"));
                 Assert.Equal("E2009", Assert.Single(session.Run(new readTagIDs("Readpoint_1")).Tags).tagID);
 
@@ -70,6 +83,11 @@ namespace RF670R.Tests
                 Assert.Equal("TagNotFound", error.CommandErrorObject.ErrorName);
                 Assert.Contains("AA0l", error.CommandErrorObject.ErrorCause);
                 Assert.Equal(3, error.CommandErrorObject.ErrorResultCode);
+
+                session.Reader.SendCommand(new readTagMemory("Readpoint_1", "AA02", null,
+                    new List<ReadTagField> { new ReadTagField(MemoryBankName.USER_MEMORY, 63, 2) }));
+                Assert.True(session.Errors.TryTake(out error, ReaderSession.Timeout));
+                Assert.Equal("MemoryOverrun", error.CommandErrorObject.ErrorName);
             }
         }
     }
