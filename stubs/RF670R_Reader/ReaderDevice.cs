@@ -390,21 +390,18 @@ namespace RF670R_Reader
                         : command.Elements("tagField").Select(f => new XElement("tagField", f.Element("bank"), f.Element("startAddress"),
                             f.Element("dataLength"), new XElement("data", Convert.ToHexString(Memory(t, f, (int)f.Element("dataLength")))))))).ToArray();
                 case "writeTagMemory":
-                    return Writable(command).Select(t =>
-                    {
-                        foreach (XElement f in command.Elements("tagField"))
-                        {
-                            byte[] data = Convert.FromHexString((string)f.Element("data"));
-                            data.CopyTo(Memory(t, f, data.Length));
-                        }
-                        return TagElement(t, true);
-                    }).ToArray();
                 case "writeTagField":
                     return Writable(command).Select(t =>
                     {
                         foreach (XElement f in command.Elements("tagField"))
                         {
-                            t.m_fields[(string)f.Element("fieldName")] = (string)f.Element("data");
+                            if (name == "writeTagField")
+                            {
+                                t.m_fields[(string)f.Element("fieldName")] = (string)f.Element("data");
+                                continue;
+                            }
+                            byte[] data = Convert.FromHexString((string)f.Element("data"));
+                            data.CopyTo(Memory(t, f, data.Length));
                         }
                         return TagElement(t, true);
                     }).ToArray();

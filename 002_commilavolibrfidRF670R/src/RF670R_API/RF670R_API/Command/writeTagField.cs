@@ -125,7 +125,7 @@ namespace com.milavo.lib.rfid.RF670R.Command
                     }
                     else if (reader.Name == "success")
                     {
-                        tag.success = (String.Compare("True", reader.ReadElementContentAsString(), true) == 0 ? true : false);
+                        tag.success = (String.Compare("True", reader.ReadElementContentAsString(), true) == 0);
                         continue;
                     }
                     else if (reader.Name == "utcTime")
