@@ -43,6 +43,7 @@ namespace Android.App
         internal Java.Lang.Object m_lastNonConfigurationInstance;
         internal View m_contentView;
         internal Menu m_menu;
+        private bool m_finishing;
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -54,6 +55,18 @@ namespace Android.App
 
         protected virtual void OnPause()
         {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        /// <summary>
+        /// True while it is destroyed for good, false while it is destroyed to be created again (a rotation)
+        /// </summary>
+        public bool IsFinishing
+        {
+            get { return m_finishing; }
         }
 
         public virtual bool OnCreateOptionsMenu(IMenu menu)
@@ -185,6 +198,12 @@ namespace Android.App
         internal void PerformPause()
         {
             OnPause();
+        }
+
+        internal void PerformDestroy(bool finishing)
+        {
+            m_finishing = finishing;
+            OnDestroy();
         }
     }
 }

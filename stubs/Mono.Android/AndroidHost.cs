@@ -158,6 +158,7 @@ namespace Android.App
                     break;
                 case "back":
                     top.PerformPause();
+                    top.PerformDestroy(true);
                     m_activities.Remove(top);
                     if (m_activities.Count > 0)
                     {
@@ -167,6 +168,7 @@ namespace Android.App
                 case "rotate":
                     Java.Lang.Object retained = top.OnRetainNonConfigurationInstance();
                     top.PerformPause();
+                    top.PerformDestroy(false);
                     m_activities.Remove(top);
                     Launch(top.GetType(), retained);
                     return;

@@ -27,7 +27,8 @@ namespace RF670R.Tests
             host.Type("click btnConnectDisconnect");
             string screen = Show(host, output, "E200ABC (DarkGreen)");
             Assert.Contains("Connected: configID 0, configType USER", screen);
-            Assert.Contains("Observed | Readpoint_1 |", screen);
+            string row = Array.Find(screen.Split('\n'), line => line.StartsWith("Observed | Readpoint_1 |"));
+            Assert.Equal(new string[] { "", "Antenna01", "58" }, row.TrimEnd().Split(" | ")[3..]);
             Assert.Contains("batch = 'Lot1'", screen);
 
             host.Type("click btnConnectDisconnect");

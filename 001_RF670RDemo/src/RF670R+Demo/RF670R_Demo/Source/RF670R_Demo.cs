@@ -146,6 +146,20 @@ namespace com.milavo.android.app.RF670R_Demo
 			return gv;
 		}
 		
+		protected override void OnDestroy ()
+		{
+			base.OnDestroy ();
+			this.m_preferences.UnregisterOnSharedPreferenceChangeListener(this);
+			if (this.IsFinishing) // left for good: no new instance takes the reader over
+			{
+				this.gv.reader.CommandCompleteEvent -= CommandCompleteEventHandler;
+				this.gv.reader.TagEventReportEvent -= TagEventReportEventHandler;
+				this.gv.reader.SocketDisconnectedEvent -= SocketDisconnectedEventHandler;
+				this.gv.reader.SocketConnectErrorEvent -= SocketConnectErrorEventHandler;
+				this.gv.reader.Disconnect();
+			}
+		}
+		
 		
 		void SocketDisconnectedEventHandler (object sender, EventArgs e)
 		{
@@ -414,6 +428,10 @@ namespace com.milavo.android.app.RF670R_Demo
 				tv.Text = tag.value_utcTimeAsDateTime.ToString ();
 				tv.SetPadding(0, 0, 10, 0);
 				row.AddView(tv);						
+				
+				tv = new TextView (this); // nothing to show under the unknown column
+				tv.SetPadding(0, 0, 10, 0);
+				row.AddView(tv);
 				
 				tv = new TextView (this);
 				tv.Text = tag.antennaName;
