@@ -20,7 +20,7 @@ namespace RF670R_Reader
     {
         public const string Usage = "typed lines: antenna NAME POWER CABLELOSS GAIN RSSITHRESHOLD | "
             + "tag TAGID [source=S] [antenna=A] [rssi=R] [password=P] [event=E] [FIELDNAME=HEX]... | "
-            + "lose TAGID | rssi TAGID VALUE | input PORT High|Low | alarm NUMBER TEXT... | quit";
+            + "lose TAGID | rssi TAGID VALUE | input PORT High|Low | alarm NUMBER [NAME=VALUE]... TEXT... | quit";
 
         class Tag
         {
@@ -636,7 +636,9 @@ namespace RF670R_Reader
                             break;
                         }
                         SendReport("alarm", new XElement("error", new XElement("errorNumber", words[1]),
-                            new XElement("errorText", string.Join(" ", words.Skip(2))), new XElement("utcTime", Now())));
+                            new XElement("errorText", string.Join(" ", words.Skip(2).Where(w => !w.Contains('=')))),
+                            words.Skip(2).Where(w => w.Contains('=')).Select(w => new XElement(w.Split('=')[0], w.Split('=')[1])),
+                            new XElement("utcTime", Now())));
                         return true;
                 }
             }

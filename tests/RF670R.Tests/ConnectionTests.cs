@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using com.milavo.lib.rfid.RF670R;
 using com.milavo.lib.rfid.RF670R.Command;
@@ -44,6 +45,7 @@ namespace RF670R.Tests
             listener.Stop();
             RFID_Reader reader = new RFID_Reader();
             reader.PortNumber = port;
+            reader.ConnectTimeout = 1000;
             ManualResetEventSlim error = new ManualResetEventSlim();
             reader.SocketConnectErrorEvent += (sender, args) => error.Set();
 
@@ -51,6 +53,24 @@ namespace RF670R.Tests
 
             Assert.True(error.Wait(ReaderSession.Timeout));
             Assert.False(reader.Connected);
+
+            // a retry connects, and the failed attempt's timer no longer ticks
+            using (ReaderSession session = new ReaderSession(false))
+            {
+                int connecting = 0;
+                ManualResetEventSlim connected = new ManualResetEventSlim();
+                reader.PortNumber = session.Device.Port;
+                reader.SocketConnectingEvent += (sender, args) => Interlocked.Increment(ref connecting);
+                reader.SocketConnectedEvent += (sender, args) => connected.Set();
+                reader.Connect("127.0.0.1");
+
+                Assert.True(connected.Wait(ReaderSession.Timeout));
+                Thread.Sleep(300);
+                int connectingOnceConnected = connecting;
+                Thread.Sleep(500);
+                Assert.Equal(connectingOnceConnected, connecting);
+                reader.ShutdownSocket();
+            }
         }
 
         [Fact]
@@ -64,6 +84,38 @@ namespace RF670R.Tests
                 Assert.True(session.Disconnected.Wait(ReaderSession.Timeout));
                 Assert.False(session.Reader.Connected);
             }
+
+            // without the goodbye it closes the socket itself
+            using (ReaderSession session = new ReaderSession())
+            {
+                session.Reader.HostGoodbyeBeforeDisconnect = false;
+                session.Reader.Disconnect();
+
+                Assert.True(session.Disconnected.Wait(ReaderSession.Timeout));
+                Assert.False(session.Reader.Connected);
+            }
+        }
+
+        [Fact]
+        public void ReaderDroppingTheConnectionMidFrameClosesTheSocket()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            RFID_Reader reader = new RFID_Reader();
+            reader.PortNumber = ((IPEndPoint)listener.LocalEndpoint).Port;
+            ManualResetEventSlim disconnected = new ManualResetEventSlim();
+            reader.SocketDisconnectedEvent += (sender, args) => disconnected.Set();
+            reader.Connect("127.0.0.1");
+
+            using (TcpClient device = listener.AcceptTcpClient())
+            {
+                byte[] partialFrame = Encoding.ASCII.GetBytes("<frame><rep");
+                device.GetStream().Write(partialFrame, 0, partialFrame.Length);
+            }
+
+            Assert.True(disconnected.Wait(ReaderSession.Timeout));
+            Assert.False(reader.Connected);
+            listener.Stop();
         }
 
         [Fact]

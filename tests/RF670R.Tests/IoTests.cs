@@ -1,3 +1,4 @@
+using System;
 using com.milavo.lib.rfid.RF670R;
 using com.milavo.lib.rfid.RF670R.Command;
 using com.milavo.lib.rfid.RF670R.Report;
@@ -22,6 +23,7 @@ namespace RF670R.Tests
                 IoStatus status = Assert.Single(report.IoStatuses);
                 Assert.Equal("Inport02", status.ioName);
                 Assert.Equal(IoStates.On, status.ioState);
+                Assert.Equal(DateTimeKind.Utc, status.utcTimeAsDateTime.Kind);
                 io = session.Run(new getIO());
                 Assert.Equal(new IoStates[] { IoStates.Off, IoStates.Off, IoStates.On, IoStates.Off }, io.value_inValues);
             }

@@ -47,10 +47,12 @@ namespace RF670R.Tests
                 Assert.Equal("Readpoint_1", tag.sourceName);
                 Assert.Equal("Antenna01", tag.antennaName);
 
-                AlarmReport alarm = session.Report<AlarmReport>("alarm 17 Antenna cable broken");
+                AlarmReport alarm = session.Report<AlarmReport>("alarm 17 antenna=2 cable=open Antenna cable broken");
                 Assert.Equal(17, alarm.value_errorNumberAsInt);
                 Assert.Equal("Antenna cable broken", alarm.value_errorText);
-                Assert.InRange(alarm.value_utcTimeAsDateTime, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+                Assert.Equal("2", alarm.value_param_xy["antenna"]);
+                Assert.Equal("open", alarm.value_param_xy["cable"]);
+                Assert.InRange(alarm.value_utcTimeAsDateTime, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
             }
         }
     }

@@ -141,6 +141,7 @@ namespace com.milavo.lib.rfid.RF670R
         private void OnConnect(IAsyncResult ar)
         {
             m_ConnectInProgress = false;
+            m_BeginConnectTimerReference.Dispose(); //The attempt is over, its timer with it
             RaiseSocketConnecting(); //Send one last event at the end of the connection attempt so users know if connection succeeded or timed out
             m_BeginConnectWithTimeoutCallbackRequest(ar);
         }

@@ -278,12 +278,12 @@ namespace com.milavo.lib.rfid.RF670R
         /// <returns>The next unique id</returns>
         public int GetNext_value_id()
         {
-            m_value_id++;
+            int next_value_id = Interlocked.Increment(ref m_value_id);
 
-            if (m_value_id == 0)
-                m_value_id++;
+            if (next_value_id == 0)
+                next_value_id = Interlocked.Increment(ref m_value_id);
 
-            return m_value_id;
+            return next_value_id;
         }
 
         /// <summary>
@@ -511,6 +511,10 @@ namespace com.milavo.lib.rfid.RF670R
                 // a read data thread is still receiving
                 // a reply
             }
+            else
+            {
+                this.ShutdownSocket();
+            }
         }
 
         /// <summary>
@@ -537,6 +541,7 @@ namespace com.milavo.lib.rfid.RF670R
             {
                 this.Debugger.WriteDebugLine("Connection is closed, cmd '" +
                     cmd.CommandName + "' was not sent");
+                lock (m_OutstandingCommands) { m_OutstandingCommands.Remove(cmd); }
                 return 0;
             }
 
@@ -549,6 +554,7 @@ namespace com.milavo.lib.rfid.RF670R
             {
                 this.Debugger.WriteDebugLine("Exception getting network stream, '" +
                     cmd.CommandName + "' was not sent.\n"+ eStream.Message);
+                lock (m_OutstandingCommands) { m_OutstandingCommands.Remove(cmd); }
                 return 0;
             }
 
@@ -565,6 +571,7 @@ namespace com.milavo.lib.rfid.RF670R
                 {
                     this.Debugger.WriteDebugError("Exception writing to network stream\r" +
                         eNetworkStream.Message);
+                    lock (m_OutstandingCommands) { m_OutstandingCommands.Remove(cmd); }
                     return 0;
                 }
             }
@@ -714,6 +721,7 @@ namespace com.milavo.lib.rfid.RF670R
             if (stream.CanRead)
             {
                 Thread thread = new Thread(new ParameterizedThreadStart(ReceiveThread));
+                thread.IsBackground = true;
                 thread.Start(stream);
             }
             else
@@ -1201,12 +1209,19 @@ namespace com.milavo.lib.rfid.RF670R
             while (readStatus)
             {
                 this.Debugger.WriteDebugLine("------------------------------------");
-                readStatus = this.HandleXmlResponseForEachFrame();
+                try
+                {
+                    readStatus = this.HandleXmlResponseForEachFrame();
+                }
+                catch (Exception readException)
+                {
+                    this.Debugger.WriteDebugError("Exception thrown while reading a frame\r" + readException.Message);
+                    readStatus = false;
+                }
             } // while (readStatus)
 
-            // Shutdown the socket
+            // Shutdown the socket, which raises the disconnected event
             ShutdownSocket();
-            RaiseSocketDisconnected();
             this.Debugger.WriteDebugLine("Receive Thread is terminating out the bottom...");
         }
     }

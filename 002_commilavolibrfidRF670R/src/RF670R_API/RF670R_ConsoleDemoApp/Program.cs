@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using com.milavo.lib.rfid.RF670R;
 using com.milavo.lib.rfid.RF670R.Report;
 
@@ -19,13 +20,20 @@ namespace RF670R_ConsoleDemoApp
             {
                 reader.PortNumber = int.Parse(args[1]);
             }
+            ManualResetEvent disconnected = new ManualResetEvent(false);
             reader.TagEventReportEvent += OnTagEventReport;
             reader.SocketConnectErrorEvent += OnSocketConnectError;
+            reader.SocketDisconnectedEvent += (sender, e) => disconnected.Set();
             reader.Connect(args[0]);
 
             // Enter, or the end of the input, disconnects
             System.Console.ReadLine();
             reader.Disconnect();
+            // the receive thread ends with the program: wait for the reader's goodbye reply to close the socket
+            if (reader.Connected)
+            {
+                disconnected.WaitOne(reader.ConnectTimeout);
+            }
         }
 
         static void OnSocketConnectError(object sender, EventArgs args)

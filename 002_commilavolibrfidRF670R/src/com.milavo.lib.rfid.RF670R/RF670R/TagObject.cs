@@ -58,7 +58,7 @@ namespace com.milavo.lib.rfid.RF670R {
 		public DateTime value_utcTimeAsDateTime {
 			get {
 				DateTime retVar;
-				DateTime.TryParse(m_value_utcTime, out retVar);
+				DateTime.TryParse(m_value_utcTime, null, System.Globalization.DateTimeStyles.AdjustToUniversal, out retVar);
 				return retVar;
 			}
 		}

@@ -33,7 +33,7 @@ namespace com.milavo.lib.rfid.RF670R.Report
 			get
 			{
 				DateTime retVar;
-				DateTime.TryParse(m_utcTime, out retVar);
+				DateTime.TryParse(m_utcTime, null, System.Globalization.DateTimeStyles.AdjustToUniversal, out retVar);
 				return retVar;
 			}
 		}
@@ -83,6 +83,7 @@ namespace com.milavo.lib.rfid.RF670R.Report
 						string name = reader.Name;
 						string value = reader.ReadElementContentAsString();
 						param.Add(name, value);
+						continue;
 					}
 				}
 				bMoreData = reader.Read();

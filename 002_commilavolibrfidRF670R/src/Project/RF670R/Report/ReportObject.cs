@@ -41,7 +41,10 @@ namespace com.milavo.lib.rfid.RF670R.Report
 			if (reader.Name == XmlTagName)
 			{
 				m_value_id = valueId;
-				m_RFIDReaderInterface.Debugger.WriteDebugLine(ReportName + " in ResponseHandler for tag=<" + this.XmlTagName + ">");
+				if (m_debugger != null)
+				{
+					m_debugger.WriteDebugLine(ReportName + " in ResponseHandler for tag=<" + this.XmlTagName + ">");
+				}
 				ResponseHandler(valueId, reader);
 				return true;
 			}

@@ -45,7 +45,7 @@ namespace com.milavo.lib.rfid.RF670R.Report
             get
             {
                 DateTime _dt = new DateTime();
-                DateTime.TryParse(m_utcTime, out _dt);
+                DateTime.TryParse(m_utcTime, null, System.Globalization.DateTimeStyles.AdjustToUniversal, out _dt);
                 return _dt;
             }
         }

@@ -29,7 +29,7 @@ namespace com.milavo.lib.rfid.RF670R.Utility
 
             foreach (char utfChar in stringToEncode)
             {
-                if (sb.Length >= HexStringLength)
+                if (sb.Length + 2 > HexStringLength)
                 {
                     break;
                 }
