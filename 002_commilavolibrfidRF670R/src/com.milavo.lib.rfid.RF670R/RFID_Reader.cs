@@ -823,7 +823,7 @@ namespace com.milavo.lib.rfid.RF670R
                         this.heartBeatCommandCompleteEvent(this, args);
                     }
                     break;
-                case com.milavo.lib.rfid.RF670R.Command.CommandIdentifiers.hostGoodbye:
+                case CommandIdentifiers.hostGoodbye:
                     this.hostGoodbyeComplete = true;
                     this.hostGreetingComplete = false;
                     if (null != this.hostGoodbyeCommandCompleteEvent)

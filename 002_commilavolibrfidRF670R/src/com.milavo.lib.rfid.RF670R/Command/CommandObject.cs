@@ -29,8 +29,7 @@ namespace com.milavo.lib.rfid.RF670R.Command
 		public abstract string ToXmlString();
 		public byte[] ToByteArray()
 		{
-			byte[] bytes = System.Text.Encoding.ASCII.GetBytes(ToXmlString());
-			return bytes;
+			return System.Text.Encoding.ASCII.GetBytes(ToXmlString());
 		}
 
 		protected static IoStates[] CreateIoStatesArrayFromString(string ioStateString)

@@ -39,7 +39,7 @@ namespace com.milavo.lib.rfid.RF670R.Utility
             String stringToPad = sb.ToString();
             stringToPad = stringToPad.PadRight(HexStringLength, '0');
 
-            return stringToPad.ToString();
+            return stringToPad;
         }
     }
 }
