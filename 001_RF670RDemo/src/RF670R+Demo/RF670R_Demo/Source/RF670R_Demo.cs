@@ -122,9 +122,7 @@ namespace com.milavo.android.app.RF670R_Demo
 		
 		void SocketConnectErrorEventHandler (object sender, EventArgs e)
 		{
-			Context context = this.ApplicationContext;
-			string text = "Socket Connect Error";
-			MakeToast(text);
+			MakeToast("Socket Connect Error");
 		}
 		
 		public void OnSharedPreferenceChanged(ISharedPreferences sharedPreferences, string key) 
@@ -220,8 +218,7 @@ namespace com.milavo.android.app.RF670R_Demo
 			this.RunOnUiThread(() => 
 			    {
 					Context context = this.ApplicationContext;
-					string text_from_resource = message; 
-					Toast toast = Toast.MakeText (context, text_from_resource, ToastLength.Short);
+					Toast toast = Toast.MakeText (context, message, ToastLength.Short);
 					toast.Show ();
 				});
 			
@@ -409,7 +406,6 @@ namespace com.milavo.android.app.RF670R_Demo
 				tagView.AddView(row);
 
 				row = new TableRow (this);			
-				tv = new TextView (this);	
 				tv = new TextView (this);		
 				tv.Text = tag.eventTypeString;
 				tv.SetPadding(0, 0, 10, 0);
